@@ -554,6 +554,7 @@ namespace LittlePlanetOnDesk
             dlg.Color = mClockColor;
 
             forms.DialogResult result = dlg.ShowDialog();
+            LittlePlanet.CustomColors = dlg.CustomColors;   // 作成した色を次回のために保存する
 
             if(forms.DialogResult.OK == result)
             {
