@@ -50,9 +50,7 @@ namespace LittlePlanetOnDesk
                         System.Windows.Media.Imaging.BitmapCreateOptions.None,
                         System.Windows.Media.Imaging.BitmapCacheOption.Default);
 
-            System.Windows.Media.Imaging.BitmapSource src = (System.Windows.Media.Imaging.BitmapSource)decoder.Frames[0];
-
-            this.logo.Source = src;
+            this.logo.Source = decoder.Frames[0];
 
             // 時計表示の基準
             mAnalogWidthBase = Analog.Width;
