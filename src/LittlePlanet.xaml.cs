@@ -151,8 +151,8 @@ namespace LittlePlanetOnDesk
             this.MinuteHand.Angle = (360.0 * (date.Minute + date.Second / 60.0) / 60);
             this.HourHand.Angle = (360.0 * (date.Hour + date.Minute / 60.0) / 12);
 
-            // デジタル時計（txtMinuteは秒を表示する）
-            this.txtMinute.Text = date.ToString("ss");
+            // デジタル時計
+            this.txtSecond.Text = date.ToString("ss");
             if(3 == mClockKind)
             {
                 this.txtTime.Text = date.ToString("hh:mm");

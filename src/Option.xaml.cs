@@ -447,8 +447,7 @@ namespace LittlePlanetOnDesk
         /// <param name="date"></param>
         private void DigitalClock(DateTime date)
         {
-            // txtMinute shows seconds.
-            this.txtMinute.Text = date.ToString("ss");
+            this.txtSecond.Text = date.ToString("ss");
 
             string stdTime;
             if(3==mClockKind)
